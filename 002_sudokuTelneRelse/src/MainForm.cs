@@ -1,4 +1,5 @@
 using TelneRel.se;
+using C = sudoku.TelneRel.se.BoardConstants;
 
 namespace sudoku.TelneRel.se
 {
@@ -47,6 +48,10 @@ namespace sudoku.TelneRel.se
 
         private float x1, x2, x3, x4, y1, y2, y3, y4;
         public static Mode m_mode ;
+        /// <summary>
+        /// Modes in which the cells take no keys.
+        /// </summary>
+        public const Mode MODE_STOP = Mode.SOLVE | Mode.SOLVED;
         public static CSudokuSolver m_model;
         /// <summary>
         /// Indexed [screen column, screen row]. The first index sets the x position, so the model's

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using HalfByte=System.Byte;
 
-using sudoku.TelneRel.io;
+using C = sudoku.TelneRel.se.BoardConstants;
 using sudoku.TelneRel.se;
 
 namespace sudoku.TelneRel.se
@@ -52,9 +52,9 @@ namespace sudoku.TelneRel.se
 		private void MinKeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
 			int mr=(int)r,mc=(int)c;
-			// Ctrl+Z and Ctrl+Y act only in EDIT mode. Any exception from the undo store, such as
+			// Ctrl+Z and Ctrl+Y act only in ISOLVE mode. Any exception from the undo store, such as
 			// when nothing is left to undo, becomes a beep.
-			if(MainForm.m_mode==Mode.EDIT && e.Control){
+			if(MainForm.m_mode==Mode.ISOLVE && e.Control){
 				// ctrl + 'Z'
 				if(e.KeyValue==(int)'Z'){
 					try {
@@ -84,13 +84,13 @@ namespace sudoku.TelneRel.se
 			switch (e.KeyValue){
 			case (int)Keys.Delete :
 				// A cell is cleared only if it was entered in the current mode: GIVEN cells in
-				// PREP, FIXED cells in EDIT.
+				// PREP, GUESSED cells in ISOLVE.
 				if(MainForm.m_mode==Mode.PREP && MainForm.m_model.getState(r,c)==FSTAT.GIVEN
-					|| MainForm.m_mode==Mode.EDIT && MainForm.m_model.getState(r,c)==FSTAT.FIXED)
+					|| MainForm.m_mode==Mode.ISOLVE && MainForm.m_model.getState(r,c)==FSTAT.GUESSED)
 					MainForm.m_model.setDefault(r,c);
-				// Outside EDIT the puzzle is solved again so the display and tooltip match the new
+				// Outside ISOLVE the puzzle is solved again so the display and tooltip match the new
 				// givens.
-				if(MainForm.m_mode!=Mode.EDIT) {
+				if(MainForm.m_mode!=Mode.ISOLVE) {
 					string tres;
 					m_mainForm.solveMe(ref MainForm.m_model,out tres);
 					Program.minForm.setToolTip();
@@ -131,7 +131,7 @@ namespace sudoku.TelneRel.se
 				ForeColor = Color.FromKnownColor(KnownColor.WindowText);
 				BackColor = Color.FromKnownColor(KnownColor.Window);
 				break;
-			case FSTAT.FIXED :
+			case FSTAT.GUESSED :
 				ForeColor = FC;
 				BackColor = BC;
 				break;
@@ -149,9 +149,9 @@ namespace sudoku.TelneRel.se
 				return;
 			}
 			char ch = e.KeyChar;
-			// (mode==EDIT && given) || (mode==PREP && fixed && val!=getScrVal(row,col)) 이면 취소
-			if((Mode.EDIT & MainForm.m_mode)!=0 && MainForm.m_model.getState(r,c)==FSTAT.GIVEN
-				|| (Mode.PREP & MainForm.m_mode)!=0 && MainForm.m_model.getState(r,c)==FSTAT.FIXED
+			// (mode==ISOLVE && given) || (mode==PREP && fixed && val!=getScrVal(row,col)) 이면 취소
+			if((Mode.ISOLVE & MainForm.m_mode)!=0 && MainForm.m_model.getState(r,c)==FSTAT.GIVEN
+				|| (Mode.PREP & MainForm.m_mode)!=0 && MainForm.m_model.getState(r,c)==FSTAT.GUESSED
 				&& ch-'0' !=  MainForm.m_model.getScrVal(r,c)) {
 				e.Handled=true;
 				return;
@@ -189,14 +189,14 @@ namespace sudoku.TelneRel.se
 			}
 			e.Handled=true;
 			// Raises Fixed once the model reports the puzzle as solved.
-			if(MainForm.m_mode==Mode.EDIT && MainForm.m_model.Klar==SSTAT.YES)
+			if(MainForm.m_mode==Mode.ISOLVE && MainForm.m_model.Klar==SSTAT.YES)
 				OnFixed(EventArgs.Empty);
 			Program.minForm.setToolTip();
 		}
 		//입력값이 포맷에 맞는지 체크
 		public static string inputSyntax(uint _r,uint _c,uint _v)
 		{
-			FSTAT st = Mode.EDIT==MainForm.m_mode ? FSTAT.FIXED : FSTAT.GIVEN;
+			FSTAT st = Mode.ISOLVE==MainForm.m_mode ? FSTAT.GUESSED : FSTAT.GIVEN;
 			if(_v==65536)
 			{
 				// 1022 sets bits 1 to 9, meaning any digit, so the cell becomes empty.
@@ -207,15 +207,15 @@ namespace sudoku.TelneRel.se
 			if(MainForm.m_model.getState(_r,_c) == FSTAT.EMPTY
 				&& _v==1022) return "";
 			// Works on a copy so that a refused entry leaves the live model unchanged.
-			CSudokuSolver tss = MainForm.m_model.makeBup(Mode.EDIT != MainForm.m_mode);
-			item tolditem = new item(tss.getItem(_r,_c));
+			CSudokuSolver tss = MainForm.m_model.makeBup(Mode.ISOLVE != MainForm.m_mode);
+			Cell tolditem = new Cell(tss.getItem(_r,_c));
 			tss.setVal  (_r,_c,_v);
 			tss.setState(_r,_c,st);
-			if(Mode.EDIT != MainForm.m_mode) {
+			if(Mode.ISOLVE != MainForm.m_mode) {
 				string tres;
 				//solveMe 함수에서 문제가 되는지 체크
 				SSTAT erVal=m_mainForm.solveMe(ref tss,out tres);
-				// Outside EDIT the model becomes the solver's result even when a message is
+				// Outside ISOLVE the model becomes the solver's result even when a message is
 				// returned.
 				MainForm.m_model=CSudokuSolver.theSolution;
 				if(Mode.PREP==MainForm.m_mode && SSTAT.YES == erVal) {

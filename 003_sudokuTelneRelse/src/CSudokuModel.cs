@@ -119,6 +119,7 @@ namespace sudoku.TelneRel.se
         /// Row-major index with no range check, so row 2, column 3 maps to 21.
         /// </summary>
         public static uint IndexOf(uint _r, uint _c) { return (BoardConstants.RowOffset1 * _r + _c); }
+        public static uint idx(uint _r, uint _c) { return IndexOf(_r, _c); }
         /// <summary>
         /// Any key not present in Rep2Val maps to 0.
         /// </summary>

@@ -1,8 +1,11 @@
 using System.Globalization;
 namespace sudoku.TelneRel.se
 {
-    public enum  Mode { Edit=1, ISOL=2, SOL = 4, SOLVED=8 };
-    public enum SSTAT { NOSOL = 0, OK = 1, TOOLIT = 2, ERR = 4, SXERR=8, NORESOL=0x10, MULSOL = 32};
+    public enum  Mode { Edit=1, ISOL=2, SOL = 4, SOLVED=8,
+        EDIT = Edit, PREP = Edit, ISOLVE = ISOL, SOLVE = SOL };
+    public enum SSTAT { NOSOL = 0, OK = 1, TOOLIT = 2, ERR = 4, SXERR=8, NORESOL=0x10, MULSOL = 32,
+        NULL = NOSOL, EMPTY = NOSOL, KLAR = OK, YES = OK, EJKLAR = TOOLIT, NOTFINISHED = TOOLIT,
+        ERROR = ERR, READ_ERROR = SXERR, TO_HARD = NORESOL, MANGASVAR = MULSOL, MASSA_SOLUTIONS = MULSOL };
 
     public static class BoardConstants{
 	    public const uint CellCount = 81;
@@ -18,6 +21,7 @@ namespace sudoku.TelneRel.se
 	    public const int MINGV = 17;
 	    private static string cn = "en-US";
 	    public static NumberFormatInfo NumberFormat = new CultureInfo(cn, true).NumberFormat;
+	    public static NumberFormatInfo ci = NumberFormat;
 
         public class PosData {
             public uint pos;

@@ -618,7 +618,7 @@ public class CSudokuSolver : CSudokuModel
 
    public new void copy(CSudokuSolver _m)
       {
-      base.copy(_m);
+      base.CopyFrom(_m);
       }
 
    public new void copyGiven(CSudokuSolver _m)

@@ -56,7 +56,7 @@ namespace sudoku.TelneRel.se
 			// when nothing is left to undo, becomes a beep.
 			if(MainForm.m_mode==Mode.ISOLVE && e.Control){
 				// ctrl + 'Z'
-				if(e.KeyValue==(int)'Z'){
+				if(e.KeyCode==Keys.Z){
 					try {
 						uint tp = MainForm.m_undo.getUndoPos();
 						// Passes the cell's current item so the undo store can keep it for redo.
@@ -68,7 +68,7 @@ namespace sudoku.TelneRel.se
 					}
 				}
 				// ctrl + 'Y'
-				else if(e.KeyValue==(int)'Y'){
+				else if(e.KeyCode==Keys.Y){
 					try {
 						uint tp = MainForm.m_undo.getRedoPos();
 						C.PosData td = MainForm.m_undo.getRedo(MainForm.m_model.getItem(tp));

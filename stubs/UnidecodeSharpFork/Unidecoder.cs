@@ -9,7 +9,7 @@ namespace UnidecodeSharpFork
         /// <summary>
         /// Returns the text with its diacritics removed, e.g. "Åsa Öberg" gives "Asa Oberg".
         /// </summary>
-        public static string Unidecode(this string input)
+        public static string Unidecode(string input)
         {
             return input.RemoveDiacritics();
         }

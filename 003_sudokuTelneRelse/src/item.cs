@@ -17,8 +17,8 @@ namespace sudoku.TelneRel.se
         public Cell(Cell _oti) { m_v = _oti.m_v; m_c = _oti.m_c; }
         public uint Value { get { return m_v; } set { m_v = value; } }
         public FSTAT State { get { return m_c; } set { m_c = value; } }
-        public uint V { get { return m_v; } set { m_v = value; } }
-        public FSTAT C { get { return m_c; } set { m_c = value; } }
+        public uint V { get { return m_v; } }
+        public FSTAT C { get { return m_c; } }
     }
 
 }

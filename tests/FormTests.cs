@@ -90,6 +90,18 @@ public class FormTests : IDisposable
     }
 
     [Fact]
+    public void P3_AGivenThatLeavesNoSolutionKeepsTheLoadedGrid()
+    {
+        Start(SolverTests.Data("easy.sud"));
+        var od = (OpenFileDialog)typeof(MainForm).GetField("openFileDialog", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        od.FileName = SolverTests.Data("contra.sud");
+        Call(form, "openFile_FileOk", od, new System.ComponentModel.CancelEventArgs());
+        Type(4, 4, '5');
+        Assert.Equal(1U, MainForm.m_model.getScrVal(0, 1));
+        Assert.NotEqual(FSTAT.FIXED, MainForm.m_model.getState(4, 4));
+    }
+
+    [Fact]
     public void P5_SavesTheGivensOnly()
     {
         Start(SolverTests.Data("easy.sud"));

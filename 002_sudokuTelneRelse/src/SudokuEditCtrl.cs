@@ -215,9 +215,10 @@ namespace sudoku.TelneRel.se
 				string tres;
 				//solveMe 함수에서 문제가 되는지 체크
 				SSTAT erVal=m_mainForm.solveMe(ref tss,out tres);
-				// Outside ISOLVE the model becomes the solver's result even when a message is
-				// returned.
-				MainForm.m_model=CSudokuSolver.theSolution;
+				// Outside ISOLVE the model becomes the solver's result, unless the entry is refused
+				// or conflicts, which leave no result for it.
+				if(tres==string.Empty && SSTAT.ERROR!=erVal)
+					MainForm.m_model=CSudokuSolver.theSolution;
 				if(Mode.PREP==MainForm.m_mode && SSTAT.YES == erVal) {
 					MainForm.bs.remB(69U);
 					m_mainForm.setDisable();

@@ -252,6 +252,7 @@ namespace sudoku.TelneRel.se
             g.DrawLine(p, x2, y1, x2, y4);
             g.DrawLine(p, x3, y1, x3, y4);
             g.DrawLine(p, x4, y1, x4, y4);
+            p.Dispose();
         }
 
         /// <summary>
@@ -524,9 +525,10 @@ namespace sudoku.TelneRel.se
         private void saveFile(string fileName, bool _gus)
         {
             char[] ch = new char[9];
+            TextWriter tw = null;
             try
             {
-                TextWriter tw = new StreamWriter(fileName);
+                tw = new StreamWriter(fileName);
                 for (uint r = 0; r < 9; r++)
                 {
                     for (uint c = 0; c < 9; c++)
@@ -543,6 +545,10 @@ namespace sudoku.TelneRel.se
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, APP);
+            }
+            finally
+            {
+                if (tw != null) tw.Close();
             }
         }
 

@@ -39,9 +39,12 @@ namespace TelneRel.se
     {
       try
       {
+        // The image keeps a copy of the file in memory, since it may read its stream again.
         FileStream fs = new FileStream(_fileName, FileMode.Open, FileAccess.Read);
-        _pb.Image = Image.FromStream(fs);
+        MemoryStream ms = new MemoryStream();
+        fs.CopyTo(ms);
         fs.Close();
+        _pb.Image = Image.FromStream(ms);
       }
       catch (Exception)
       {
@@ -56,8 +59,10 @@ namespace TelneRel.se
       try
       {
         FileStream fs = new FileStream(_fileName, FileMode.Open, FileAccess.Read);
-        Image i = Image.FromStream(fs);
+        MemoryStream ms = new MemoryStream();
+        fs.CopyTo(ms);
         fs.Close();
+        Image i = Image.FromStream(ms);
         return i;
       }
       catch (Exception)

@@ -23,10 +23,10 @@ namespace TelneRel.se
       public bool ContK(K _k) { return t_kv.ContainsKey(_k); }
       public bool ContV(V _v) { return t_vk.ContainsKey(_v); }
       /// <summary>
-      /// When the value is a duplicate, the key is already in t_kv before the second Add fails,
-      /// which leaves the two maps out of step.
+      /// When the value is a duplicate, the key is taken out of t_kv again after the second Add
+      /// fails, so the two maps stay in step.
       /// </summary>
-      public void Add(K _k, V _v) { try { t_kv.Add(_k, _v); t_vk.Add(_v, _k); } catch (Exception e) { throw new Exception("OneOne.Add: " + e.Message); } }
+      public void Add(K _k, V _v) { try { t_kv.Add(_k, _v); try { t_vk.Add(_v, _k); } catch { t_kv.Remove(_k); throw; } } catch (Exception e) { throw new Exception("OneOne.Add: " + e.Message); } }
       /// <summary>
       /// A missing entry surfaces as an exception with the prefix added and the inner exception
       /// dropped.
